@@ -74,17 +74,17 @@ namespace LicenseActivation {
 			ConsoleWriteLine();
 			ConsoleWriteLine("Commands:");
 			ConsoleWriteLine();
-			i("-help", "Show help information");
-			i("-list", "Show list of licenses");
-			i("-silent", "Run in silent mode");
-			i("-hardwareid", "Show hardware ID of this computer");
-			i("-deactivate", "Deactivate license");
-			i("-key <licenseKey>", "License Key to activate or deactivate");
-			i("-file <fileName>", "License file to activate or deactivate");
+			ShowCommand("-help", "Show help information");
+			ShowCommand("-list", "Show list of licenses");
+			ShowCommand("-silent", "Run in silent mode");
+			ShowCommand("-hardwareid", "Show hardware ID of this computer");
+			ShowCommand("-deactivate", "Deactivate license");
+			ShowCommand("-key <licenseKey>", "License Key to activate or deactivate");
+			ShowCommand("-file <fileName>", "License file to activate or deactivate");
 			ConsoleWriteLine();
 		}
 
-		internal static void i(string name, string description) {
+		internal static void ShowCommand(string name, string description) {
 			ConsoleWriteLine(string.Format("{0,-25}  {1}", name, description));
 		}
 
