@@ -46,14 +46,14 @@ namespace LicenseActivation {
 		}
 
 		public string SendApiRequest2(string url) {
-			byte[] hack = new ASCIIEncoding().GetBytes(url);
+			byte[] data = new ASCIIEncoding().GetBytes(url);
 
 			WebRequest request = WebRequest.Create(apiUrl + url);
 
 			request.Method = "POST";
 			request.ContentType = "application/x-www-form-urlencoded";
 			request.Timeout = 180000;
-			request.ContentLength = hack.Length;
+			request.ContentLength = data.Length;
 
 			if(proxy != null) {
 				request.Proxy = proxy;
@@ -63,7 +63,7 @@ namespace LicenseActivation {
 			}
 
 			using(Stream requestStream = request.GetRequestStream()) {
-				requestStream.Write(hack, 0, hack.Length);
+				requestStream.Write(data, 0, data.Length);
 			}
 
 			string result = String.Empty;
