@@ -147,7 +147,7 @@ namespace LicenseActivation {
 				return false;
 			}
 
-			bool b = false;
+			bool deactivated = false;
 			foreach(ExtendedLicense license in licenses) {
 				string location = license.LicenseFile.Location;
 				bool isTrial = license.IsTrial;
@@ -155,7 +155,7 @@ namespace LicenseActivation {
 					if(File.Exists(location)) {
 						File.Delete(location);
 					}
-					b = true;
+					deactivated = true;
 				}
 
 				// remove ".config" file if it exists
@@ -166,7 +166,7 @@ namespace LicenseActivation {
 					}
 				}
 			}
-			return b;
+			return deactivated;
 		}
 
 		/// <summary>
@@ -180,7 +180,7 @@ namespace LicenseActivation {
 				return false;
 			}
 
-			bool b = false;
+			bool deactivated = false;
 			foreach(ExtendedLicense license in licenses) {
 				string location = license.LicenseFile.Location;
 				bool isTrial = license.IsTrial;
@@ -188,7 +188,7 @@ namespace LicenseActivation {
 					if(File.Exists(location)) {
 						File.Delete(location);
 					}
-					b = true;
+					deactivated = true;
 				}
 
 				// remove ".config" file if it exists
@@ -199,7 +199,7 @@ namespace LicenseActivation {
 					}
 				}
 			}
-			return b;
+			return deactivated;
 		}
 	}
 }
